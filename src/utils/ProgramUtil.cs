@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Interop;
+using System.Windows.Media.Imaging;
+using Microsoft.Win32;
+using System.Drawing.Imaging;
+using System.Windows;
+using Rectangle = System.Drawing.Rectangle;
+
+namespace DirCleaner.utils
+{
+    public class ProgramUtil
+    {
+        private static List<long> icon_hashs = new List<long>();
+
+        public List<ProgramInfo> getApplications()
+        {
+            string UninstallKeyPath64 = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
+            List<ProgramInfo> programInfos = new List<ProgramInfo>();
+            using (var localMachine64Key = Registry.LocalMachine.OpenSubKey(UninstallKeyPath64))
+            {
+                foreach (var subKeyName in localMachine64Key.GetSubKeyNames())
+                {
+                    using (var subKey = localMachine64Key.OpenSubKey(subKeyName))
+                    {
+                        if (subKey is null) { continue; }
+                        if (subKey.GetValue("DisplayName") != null)
+                        {
+                            String iconPath = null;
+                            BitmapSource icon = null;
+                            if (subKey.GetValue("DisplayIcon") != null)
+                            {
+                                iconPath = subKey.GetValue("DisplayIcon").ToString().Split(',')[0];
+                            }
+                            else
+                            {
+                                iconPath = GetIconForRoot(subKey.GetValue("DisplayName").ToString());
+                            }
+                            if (iconPath != null && File.Exists(iconPath))
+                            {
+                                long sizeOfBytes = (long)Convert.ToDouble(subKey.GetValue("EstimatedSize"));
+                                if (iconPath.EndsWith("exe"))
+                                {
+                                    icon = Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(iconPath).ToBitmap().GetHbitmap(),
+                                    IntPtr.Zero,
+                                    Int32Rect.Empty,
+                                    BitmapSizeOptions.FromEmptyOptions());
+                                }
+                                else if (iconPath.EndsWith("ico"))
+                                {
+                                    try
+                                    {
+                                        icon = Imaging.CreateBitmapSourceFromHBitmap(new System.Drawing.Icon(iconPath).ToBitmap().GetHbitmap(),
+                                        IntPtr.Zero,
+                                        Int32Rect.Empty,
+                                        BitmapSizeOptions.FromEmptyOptions());
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        continue;
+                                    }
+                                }
+                                else { continue; }
+                                ProgramInfo info = new ProgramInfo(subKey.GetValue("DisplayName").ToString().Split('/')[0], FileSize.FileSizeConvertString(sizeOfBytes), icon, "1970/1/1",iconPath);
+                                programInfos.Add(info);
+                            }
+                        }
+                    }
+                }
+            }
+            return programInfos;
+        }
+
+        private String GetIconForRoot(String productName)
+        {
+            String iconPath = null;
+            string UninstallKeyPath64 = "Installer\\Products";
+            using (var localMachine64Key = Registry.ClassesRoot.OpenSubKey(UninstallKeyPath64))
+            {
+                foreach (var subKeyName in localMachine64Key.GetSubKeyNames())
+                {
+                    using (var subKey = localMachine64Key.OpenSubKey(subKeyName))
+                    {
+                        if (subKey.GetValue("ProductName") != null && productName.Equals(subKey.GetValue("ProductName").ToString()))
+                        {
+                            if (subKey.GetValue("ProductIcon") != null)
+                            {
+                                iconPath = subKey.GetValue("ProductIcon").ToString();
+                            }
+                        }
+                    }
+                }
+            }
+            return iconPath;
+        }
+
+        public void initIconsHash()
+        {
+            DirectoryInfo directoryInfo = new DirectoryInfo("./program_icons");
+            if (!directoryInfo.Exists) {return;}
+            foreach (var file in directoryInfo.EnumerateFiles())
+            {
+                String fileName = file.Name.Substring(0,file.Name.LastIndexOf("."));
+                icon_hashs.Add(fileName.ToLower().GetHashCode());
+            }
+        }
+
+        public static String getFolderProgramIcon(String folderPath)
+        {
+            String[] subPaths = folderPath.Split('\\');
+            for (int i = subPaths.Length - 1; i >= 0; i--)
+            {
+                if (icon_hashs.Contains(subPaths[i].ToLower().GetHashCode()))
+                {
+                    return System.Windows.Forms.Application.StartupPath + "\\program_icons\\" + subPaths[i] + ".png";
+                }
+            }
+            return "/icons/ic_folder.png";
+        }
+
+        public void saveProgramIcons(List<ProgramInfo> programInfos)
+        {
+            foreach (var programInfo in programInfos)
+            {
+                DirectoryInfo iconDir = new DirectoryInfo("./program_icons");
+                if (!iconDir.Exists)
+                {
+                    iconDir.Create();
+                }
+                var bitmapSource = programInfo.Icon;
+                var bitmap = new System.Drawing.Bitmap(
+                  bitmapSource.PixelWidth, bitmapSource.PixelHeight,
+                  System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+                var data = bitmap.LockBits(
+                  new Rectangle(System.Drawing.Point.Empty, bitmap.Size),
+                  System.Drawing.Imaging.ImageLockMode.WriteOnly,
+                  System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
+                bitmapSource.CopyPixels(
+                  Int32Rect.Empty, data.Scan0, data.Height * data.Stride, data.Stride);
+                bitmap.UnlockBits(data);
+                String savePath = "./program_icons/" + programInfo.Name + ".png";
+                try
+                {
+                    var fileInfo = new FileInfo(savePath);
+                    if (fileInfo.Exists)
+                    {
+                        continue;
+                    }
+                    bitmap.Save(savePath, System.Drawing.Imaging.ImageFormat.Png);
+                }
+                catch (Exception e)
+                {
+                }
+            }
+        }
+
+        public static BitmapSource getProgramIcon(String exePath)
+        {
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(exePath).ToBitmap().GetHbitmap(),
+                IntPtr.Zero,
+                Int32Rect.Empty,
+                BitmapSizeOptions.FromEmptyOptions());
+            }
+            catch (Exception e)
+            {
+                return new BitmapImage(new Uri("/icons/ic_document.png",UriKind.Relative));
+            }
+        }
+        
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Text;
+
+namespace DirCleaner.utils
+{
+    public class UpdateExeFile
+    {
+        public void excuteBatFile()
+        {
+            StreamWriter streamWriter = new StreamWriter("./update.bat");
+            String excuteCommand = "timeout /T 5 >nul\n chcp 65001 \n del \"dircleaner.exe\" \n del \"清浊.exe\" \n ren \"temp.exe\" \"清浊.exe\"";
+            streamWriter.Write(excuteCommand, Encoding.UTF8);
+            streamWriter.Flush();
+            streamWriter.Close();
+            Process process = new Process();
+            FileInfo info = new FileInfo("./update.bat");
+            process.StartInfo.WorkingDirectory = info.Directory.FullName;
+            process.StartInfo.FileName = info.FullName;
+            process.StartInfo.UseShellExecute = false;
+            process.StartInfo.CreateNoWindow = false;
+            process.Start();
+            process.WaitForExit();
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using static System.Net.Mime.MediaTypeNames;
+
+namespace DirCleaner.utils
+{
+    public class ViewAnimationUtil
+    {
+        public void CountAnimation(long start,long end,TextBlock textBlock)
+        {
+            int times = 5000;
+            int _n = Math.Max(1, (int)Math.Ceiling((double)(end - start) / times * 100));
+            int i = (int)start;
+            while (i <= end)
+            {
+                Dispatcher.CurrentDispatcher.Invoke(() =>
+                {
+                    textBlock.Text = i.ToString();
+                });
+                System.Threading.Thread.Sleep(100);
+                i += _n;
+            }
+        }
+
+        public void moveAnimation(ContentControl view,long start,long end)
+        {
+            DoubleAnimation translateTransform = new DoubleAnimation(start,end , TimeSpan.FromMilliseconds(1000));
+            CircleEase easeOut = new CircleEase();
+            easeOut.EasingMode = EasingMode.EaseOut;
+            translateTransform.EasingFunction = easeOut;
+            view.RenderTransform.BeginAnimation(TranslateTransform.YProperty,translateTransform);
+        }
+
+        public void alpha(ContentControl view, float start, float end)
+        {
+            DoubleAnimation alphaAnimation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
+            CircleEase easeIn = new CircleEase();
+            easeIn.EasingMode = EasingMode.EaseIn;
+            alphaAnimation.EasingFunction = easeIn;
+            view.BeginAnimation(ContentControl.OpacityProperty,alphaAnimation);
+        }
+
+        public void moveXAnimation(ContentControl view, long start, long end)
+        {
+            DoubleAnimation translateTransform = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
+            CircleEase easeOut = new CircleEase();
+            easeOut.EasingMode = EasingMode.EaseInOut;
+            translateTransform.EasingFunction = easeOut;
+            view.RenderTransform.BeginAnimation(TranslateTransform.XProperty, translateTransform);
+        }
+
+        public void widthAniamtion(ContentControl view, long start, long end)
+        {
+            DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
+            CircleEase easeIn = new CircleEase();
+            easeIn.EasingMode = EasingMode.EaseIn;
+            animation.EasingFunction = easeIn;
+            view.BeginAnimation(ContentControl.WidthProperty, animation);
+        }
+        public void heightAniamtion(ContentControl view, long start, long end)
+        {
+            DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(2000));
+            CircleEase easeIn = new CircleEase();
+            easeIn.EasingMode = EasingMode.EaseOut;
+            animation.EasingFunction = easeIn;
+            view.BeginAnimation(ContentControl.HeightProperty, animation);
+        }
+    }
+}

@@ -14,7 +14,6 @@ using DirCleaner.datas;
 using DirCleaner.handler;
 using DirCleaner.pages;
 using DirCleaner.utils;
-using FileInfo = DirCleaner.entity.FileInfo;
 using Window = System.Windows.Window;
 using Newtonsoft.Json;
 using Wpf.Ui.Controls;

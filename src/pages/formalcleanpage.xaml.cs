@@ -83,6 +83,7 @@ namespace DirCleaner.pages
             taskArrays = taskLoad.LoadTask();
 
             formalCleanArrays = new List<FormalCleanArray>();
+            fileLists.Clear();
             int index = 0;
             long totalSize = 0;
           

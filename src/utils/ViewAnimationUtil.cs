@@ -27,7 +27,7 @@ namespace DirCleaner.utils
             }
         }
 
-        public void moveAnimation(ContentControl view,long start,long end)
+        public void moveAnimation(ContentControl view,long start,long end = 0)
         {
             DoubleAnimation translateTransform = new DoubleAnimation(start,end , TimeSpan.FromMilliseconds(1000));
             CircleEase easeOut = new CircleEase();

@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Windows;
@@ -304,25 +307,48 @@ namespace DirCleaner
                 string result = reader.ReadToEnd();
                 reader.Close();
                 resultStream.Close();
-                dynamic data = JsonConvert.DeserializeObject(result);
+                dynamic data;
+                try
+                {
+                    data = JsonConvert.DeserializeObject(result);
+                }
+                catch (JsonException)
+                {
+                    return;
+                }
                 if (data == null || data["app_version"] == null)
                 {
                     return;
                 }
                 if (VersionCode < (int)data["app_version"])
                 {
-                    //检查升级器的exe是否存在，不存在就下载
-                    if (!File.Exists("./DirCleanerUpdater.exe"))
+                    try
                     {
+                        //检查升级器的exe是否存在，不存在就下载
+                        if (!File.Exists("./DirCleanerUpdater.exe"))
+                        {
+                            using (WebClient client = new WebClient())
+                            {
+                                client.DownloadFile("http://data.updates.example:9090/getPCUpdater?name=updater", "./DirCleanerUpdater.exe");
+                            }
+                        }
+                        //下载新的exe文件
                         using (WebClient client = new WebClient())
                         {
-                            client.DownloadFile("http://data.updates.example:9090/getPCUpdater?name=updater", "./DirCleanerUpdater.exe");
+                            client.DownloadFile("http://data.updates.example:9090/getPCUpdateExeFile?name=exeFile", "./temp.exe");
                         }
                     }
-                    //下载新的exe文件
-                    using (WebClient client = new WebClient())
+                    catch (WebException)
                     {
-                        client.DownloadFile("http://data.updates.example:9090/getPCUpdateExeFile?name=exeFile", "./temp.exe");
+                        return;
+                    }
+                    // The downloads come over plain HTTP, so neither is run or moved in unless it
+                    // carries a valid signature from the publisher that signed this program.
+                    if (!SignedLikeThisProgram("./DirCleanerUpdater.exe") || !SignedLikeThisProgram("./temp.exe"))
+                    {
+                        File.Delete("./DirCleanerUpdater.exe");
+                        File.Delete("./temp.exe");
+                        return;
                     }
                     //启动转移旧程序文件的exe
                     new Process {StartInfo = {FileName = "DirCleanerUpdater.exe"}}.Start();
@@ -331,6 +357,63 @@ namespace DirCleaner
                 }
                 SharedPreferenceData.SaveDirCleanerData("lastCheckUpdate", unixTime);
             }
+        }
+
+        private static bool SignedLikeThisProgram(string path)
+        {
+            var fileInfo = new WinTrustFileInfo { cbStruct = Marshal.SizeOf(typeof(WinTrustFileInfo)), pcwszFilePath = Path.GetFullPath(path) };
+            IntPtr filePointer = Marshal.AllocHGlobal(fileInfo.cbStruct);
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, filePointer, false);
+                // No UI, no revocation lookup, one file, no state kept after the call.
+                var trustData = new WinTrustData { cbStruct = Marshal.SizeOf(typeof(WinTrustData)), dwUIChoice = 2, dwUnionChoice = 1, pFile = filePointer };
+                if (WinVerifyTrust(new IntPtr(-1), new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE"), ref trustData) != 0)
+                {
+                    return false;
+                }
+                return X509Certificate.CreateFromSignedFile(path).Subject
+                    == X509Certificate.CreateFromSignedFile(System.Windows.Forms.Application.ExecutablePath).Subject;
+            }
+            catch (CryptographicException)
+            {
+                return false;
+            }
+            finally
+            {
+                Marshal.DestroyStructure(filePointer, typeof(WinTrustFileInfo));
+                Marshal.FreeHGlobal(filePointer);
+            }
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid actionId, ref WinTrustData data);
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public int cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public int cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public int dwUIChoice;
+            public int fdwRevocationChecks;
+            public int dwUnionChoice;
+            public IntPtr pFile;
+            public int dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public int dwProvFlags;
+            public int dwUIContext;
+            public IntPtr pSignatureSettings;
         }
         
     }

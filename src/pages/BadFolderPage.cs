@@ -118,9 +118,9 @@ public partial class BadFolderPage
             path = parentPath + "\\" + fileTreeNode.nodeName;
         }
 
-        string lower = path.ToLower();
-        // The test runs on the whole lowercased path, not only the last segment. A matching node
-        // is reported as one entry and its children are not visited.
+        string lower = fileTreeNode.nodeName.ToLower();
+        // The test runs on the lowercased folder name. A matching node is reported as one entry and
+        // its children are not visited.
         if (lower.EndsWith("update") || lower.EndsWith("cache") || lower.EndsWith("cache") ||
             lower.EndsWith("updater") || lower.Equals("log") || lower.Equals("logs") ||
             lower.Contains("temp") || lower.StartsWith("crashreport") || lower.StartsWith("squirreltemp") ||
@@ -128,7 +128,7 @@ public partial class BadFolderPage
         {
             // Nodes that are not existing directories stop here, and their children are not walked
             // either.
-            if (!Directory.Exists(lower))
+            if (!Directory.Exists(path))
             {
                 return;
             }

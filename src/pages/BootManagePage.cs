@@ -75,7 +75,7 @@ public partial class BootManagePage
         List<string> startupPrograms = new List<string>();
 
         // 获取 LocalMachine 注册表开机启动项
-        RegistryKey? localMachineKey =
+        using RegistryKey? localMachineKey =
             Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
         if (localMachineKey == null)
         {
@@ -105,7 +105,7 @@ public partial class BootManagePage
         }
 
         // 获取 CurrentUser 开机启动项
-        RegistryKey? currentUserKey = Registry.CurrentUser
+        using RegistryKey? currentUserKey = Registry.CurrentUser
             .OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
         if (currentUserKey == null)
         {
@@ -155,13 +155,8 @@ public partial class BootManagePage
         try
         {
             var icon = System.Drawing.Icon.ExtractAssociatedIcon(path);
-            var image = icon.ToBitmap();
 
-            BitmapSource bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                image.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+            BitmapSource bitmapSource = ProgramUtil.toBitmapSource(icon);
 
             return bitmapSource;
         }

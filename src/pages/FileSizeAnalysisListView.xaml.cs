@@ -118,8 +118,8 @@ public partial class FileSizeAnalysisListView : AbstractPage
 
     /// <summary>
     /// Runs on a worker thread. It lists the files and folders directly under dirPath, sorts them
-    /// by size and scales their bars. If enumeration fails, the user sees a message and nothing is
-    /// sent.
+    /// by size and scales their bars. If enumeration fails, the user sees a message and the empty
+    /// list is sent.
     /// </summary>
     public void sortDirs(string dirPath)
     {
@@ -135,6 +135,7 @@ public partial class FileSizeAnalysisListView : AbstractPage
         catch (Exception e)
         {
             MessageBox.Show("访问被拒绝");
+            sendEmptyMessage(0);
             return;
         }
 
@@ -196,20 +197,29 @@ public partial class FileSizeAnalysisListView : AbstractPage
 
         deleteClickHandler = (s, r) =>
         {
-            // The row leaves the list before the delete runs.
+            try
+            {
+                if (Directory.Exists(fileItem.path))
+                {
+                    // Folders go to the recycle bin with the Windows dialogs, and cancelling does
+                    // nothing instead of throwing. Files take the File.Delete path instead.
+                    FileSystem.DeleteDirectory(fileItem.path, UIOption.AllDialogs, RecycleOption.SendToRecycleBin,
+                        UICancelOption.DoNothing);
+                }
+                else
+                {
+                    System.IO.File.Delete(fileItem.path);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                // A locked or denied file keeps its row.
+                MessageBox.Show(ex.Message);
+                return;
+            }
+            // The row leaves the list once the delete has run.
             fileItems.Remove(fileItem);
             fileList.Items.Refresh();
-            if (Directory.Exists(fileItem.path))
-            {
-                // Folders go to the recycle bin with the Windows dialogs, and cancelling does
-                // nothing instead of throwing. Files take the File.Delete path instead.
-                FileSystem.DeleteDirectory(fileItem.path, UIOption.AllDialogs, RecycleOption.SendToRecycleBin,
-                    UICancelOption.DoNothing);
-            }
-            else
-            {
-                System.IO.File.Delete(fileItem.path);
-            }
         };
         menuItem.Click += deleteClickHandler;
     }
@@ -230,7 +240,15 @@ public partial class FileSizeAnalysisListView : AbstractPage
             }
             else
             {
-                Process.Start(fileItem.path);
+                // A file that no program is associated with fails to start; the user is told.
+                try
+                {
+                    Process.Start(fileItem.path);
+                }
+                catch (System.ComponentModel.Win32Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
             }
         }
     }

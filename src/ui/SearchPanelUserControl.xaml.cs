@@ -20,6 +20,9 @@ namespace DirCleaner.ui {
       base.Dispatcher.Invoke(() => {
         title.Text = mes;
         Visibility = Visibility.Visible;
+        // Drops a fade left by miss, so the panel shows again at full opacity.
+        panel.BeginAnimation(OpacityProperty, null);
+        panel.Visibility = Visibility.Visible;
       });
     }
     /// <summary>

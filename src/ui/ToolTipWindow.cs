@@ -25,8 +25,10 @@ namespace DirCleaner.ui
             // (0,0) cannot be requested. A single zero is kept as given.
             if (p_intXOnScreen == 0 && p_intYOnScreen == 0)
             {
-                p_intXOnScreen = System.Windows.Forms.Cursor.Position.X;
-                p_intYOnScreen = System.Windows.Forms.Cursor.Position.Y;
+                // The cursor is in screen pixels, Left and Top in units of 96 per inch.
+                using var screen = System.Drawing.Graphics.FromHwnd(IntPtr.Zero);
+                p_intXOnScreen = (int)(System.Windows.Forms.Cursor.Position.X * 96 / screen.DpiX);
+                p_intYOnScreen = (int)(System.Windows.Forms.Cursor.Position.Y * 96 / screen.DpiY);
             }
 
             // For display we put a border around our tooltip

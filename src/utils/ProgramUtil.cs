@@ -13,7 +13,7 @@ namespace DirCleaner.utils
 {
     public class ProgramUtil
     {
-        private static List<long> icon_hashs = new List<long>();
+        private static List<string> icon_hashs = new List<string>();
 
         public List<ProgramInfo> getApplications()
         {
@@ -41,21 +41,22 @@ namespace DirCleaner.utils
                             if (iconPath != null && File.Exists(iconPath))
                             {
                                 long sizeOfBytes = (long)Convert.ToDouble(subKey.GetValue("EstimatedSize"));
-                                if (iconPath.EndsWith("exe"))
-                                {
-                                    icon = Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(iconPath).ToBitmap().GetHbitmap(),
-                                    IntPtr.Zero,
-                                    Int32Rect.Empty,
-                                    BitmapSizeOptions.FromEmptyOptions());
-                                }
-                                else if (iconPath.EndsWith("ico"))
+                                if (iconPath.EndsWith("exe", StringComparison.OrdinalIgnoreCase))
                                 {
                                     try
                                     {
-                                        icon = Imaging.CreateBitmapSourceFromHBitmap(new System.Drawing.Icon(iconPath).ToBitmap().GetHbitmap(),
-                                        IntPtr.Zero,
-                                        Int32Rect.Empty,
-                                        BitmapSizeOptions.FromEmptyOptions());
+                                        icon = toBitmapSource(System.Drawing.Icon.ExtractAssociatedIcon(iconPath));
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        continue;
+                                    }
+                                }
+                                else if (iconPath.EndsWith("ico", StringComparison.OrdinalIgnoreCase))
+                                {
+                                    try
+                                    {
+                                        icon = toBitmapSource(new System.Drawing.Icon(iconPath));
                                     }
                                     catch (Exception e)
                                     {
@@ -103,7 +104,7 @@ namespace DirCleaner.utils
             foreach (var file in directoryInfo.EnumerateFiles())
             {
                 String fileName = file.Name.Substring(0,file.Name.LastIndexOf("."));
-                icon_hashs.Add(fileName.ToLower().GetHashCode());
+                icon_hashs.Add(fileName.ToLower());
             }
         }
 
@@ -112,7 +113,7 @@ namespace DirCleaner.utils
             String[] subPaths = folderPath.Split('\\');
             for (int i = subPaths.Length - 1; i >= 0; i--)
             {
-                if (icon_hashs.Contains(subPaths[i].ToLower().GetHashCode()))
+                if (icon_hashs.Contains(subPaths[i].ToLower()))
                 {
                     return System.Windows.Forms.Application.StartupPath + "\\program_icons\\" + subPaths[i] + ".png";
                 }
@@ -130,7 +131,7 @@ namespace DirCleaner.utils
                     iconDir.Create();
                 }
                 var bitmapSource = programInfo.Icon;
-                var bitmap = new System.Drawing.Bitmap(
+                using var bitmap = new System.Drawing.Bitmap(
                   bitmapSource.PixelWidth, bitmapSource.PixelHeight,
                   System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 var data = bitmap.LockBits(
@@ -160,16 +161,37 @@ namespace DirCleaner.utils
         {
             try
             {
-                return Imaging.CreateBitmapSourceFromHBitmap(System.Drawing.Icon.ExtractAssociatedIcon(exePath).ToBitmap().GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+                return toBitmapSource(System.Drawing.Icon.ExtractAssociatedIcon(exePath));
             }
             catch (Exception e)
             {
                 return new BitmapImage(new Uri("/icons/ic_document.png",UriKind.Relative));
             }
         }
+
+        /// <summary>
+        /// Copies the icon into a WPF image, then releases the icon, its GDI+ bitmap and the GDI
+        /// bitmap handle.
+        /// </summary>
+        public static BitmapSource toBitmapSource(System.Drawing.Icon icon)
+        {
+            using (icon)
+            using (var bitmap = icon.ToBitmap())
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         
     }
 }

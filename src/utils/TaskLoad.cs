@@ -160,7 +160,7 @@ namespace DirCleaner.utils
             public override void run()
             {
                 if (_taskArray.match) { return; }
-                Regex regex = new Regex(_taskArray.Regex.ToLower());
+                Regex regex = new Regex(_taskArray.Regex, RegexOptions.IgnoreCase);
 
                 //正序和倒序交替搜索
                 int start = 0; int end = folders.Count - 1;

@@ -14,14 +14,15 @@ namespace DirCleaner.utils
             streamWriter.Write(excuteCommand, Encoding.UTF8);
             streamWriter.Flush();
             streamWriter.Close();
-            Process process = new Process();
+            // The script is not waited for: it deletes this program's exe, which stays locked
+            // until this process has exited.
+            using Process process = new Process();
             FileInfo info = new FileInfo("./update.bat");
             process.StartInfo.WorkingDirectory = info.Directory.FullName;
             process.StartInfo.FileName = info.FullName;
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.CreateNoWindow = false;
             process.Start();
-            process.WaitForExit();
         }
     }
 }

@@ -14,17 +14,22 @@ namespace DirCleaner.utils
         public void CountAnimation(long start,long end,TextBlock textBlock)
         {
             int times = 5000;
-            int _n = Math.Max(1, (int)Math.Ceiling((double)(end - start) / times * 100));
-            int i = (int)start;
-            while (i <= end)
+            long _n = Math.Max(1, (long)Math.Ceiling((double)(end - start) / times * 100));
+            // The count runs on a pool thread and sets the text on the block's own thread, so it
+            // shows from either thread; the last step stops at end.
+            System.Threading.Tasks.Task.Run(() =>
             {
-                Dispatcher.CurrentDispatcher.Invoke(() =>
+                long i = start;
+                while (i < end + _n)
                 {
-                    textBlock.Text = i.ToString();
-                });
-                System.Threading.Thread.Sleep(100);
-                i += _n;
-            }
+                    textBlock.Dispatcher.Invoke(() =>
+                    {
+                        textBlock.Text = Math.Min(i, end).ToString();
+                    });
+                    System.Threading.Thread.Sleep(100);
+                    i += _n;
+                }
+            });
         }
 
         public void moveAnimation(ContentControl view,long start,long end = 0)

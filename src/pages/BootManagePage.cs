@@ -152,18 +152,7 @@ public partial class BootManagePage
     /// </summary>
     private BitmapSource GetProgramIcon(string path)
     {
-        try
-        {
-            var icon = System.Drawing.Icon.ExtractAssociatedIcon(path);
-
-            BitmapSource bitmapSource = ProgramUtil.toBitmapSource(icon);
-
-            return bitmapSource;
-        }
-        catch (Exception ignored)
-        {
-            return new BitmapImage(new Uri("/icons/ic_document.png", UriKind.Relative));
-        }
+        return ProgramUtil.getProgramIcon(path);
     }
 
     // 获取所有开机启动的服务

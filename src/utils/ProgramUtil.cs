@@ -173,7 +173,7 @@ namespace DirCleaner.utils
         /// Copies the icon into a WPF image, then releases the icon, its GDI+ bitmap and the GDI
         /// bitmap handle.
         /// </summary>
-        public static BitmapSource toBitmapSource(System.Drawing.Icon icon)
+        private static BitmapSource toBitmapSource(System.Drawing.Icon icon)
         {
             using (icon)
             using (var bitmap = icon.ToBitmap())

@@ -67,11 +67,11 @@ public partial class BadFolderPage
         // Both message kinds change controls, so they run through the Dispatcher. 0 adds one
         // BadFolderArray row and 1 ends the scan by hiding the progress bar and showing the tool
         // panel.
-        if (message.what == 0)
+        if (message.what == (int)Status.addFile)
         {
             Dispatcher.Invoke(() => { fileList.Items.Add(message.data); });
         }
-        else if (message.what == 1)
+        else if (message.what == (int)Status.scanDone)
         {
             Dispatcher.Invoke(() =>
             {
@@ -184,7 +184,7 @@ public partial class BadFolderPage
             all_size += badFolderArray.size;
 
             Message message = new Message();
-            message.what = 0;
+            message.what = (int)Status.addFile;
             message.data = badFolderArray;
             sendMessage(message);
         }
@@ -217,7 +217,7 @@ public partial class BadFolderPage
 
         // The end-of-scan message is sent before the callback, so the panel is restored even if
         // the callback throws.
-        sendEmptyMessage(1);
+        sendEmptyMessage((int)Status.scanDone);
         if (_fastCleanCallBack != null)
         {
             // Reports the total size in bytes under code 12. ChaosFileCleanPage reports a file

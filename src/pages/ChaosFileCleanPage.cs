@@ -27,11 +27,11 @@ public partial class ChaosFileCleanPage
 
     public override void handleMessage(Message message)
     {
-        if (message.what == 0)
+        if (message.what == (int)Status.addFile)
         {
             Dispatcher.Invoke(() => { fileList.Items.Add(message.data); });
         }
-        else if (message.what == 1)
+        else if (message.what == (int)Status.scanDone)
         {
             Dispatcher.Invoke(() =>
             {
@@ -99,7 +99,7 @@ public partial class ChaosFileCleanPage
                     all_size += fileInfo.Length;
                     all_count++;
                     Message message = new Message();
-                    message.what = 0;
+                    message.what = (int)Status.addFile;
                     message.data = cuteFile;
                     sendMessage(message);
                 }
@@ -107,7 +107,7 @@ public partial class ChaosFileCleanPage
         }
 
 
-        sendEmptyMessage(1);
+        sendEmptyMessage((int)Status.scanDone);
         
         if (_fastCleanCallBack != null)
         {

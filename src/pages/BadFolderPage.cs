@@ -143,38 +143,38 @@ public partial class BadFolderPage
 
             // These checks all run and the last match wins. For a folder named "templogs", "日志文件"
             // is replaced by "临时文件". A name matching none of them keeps a null description.
-            string lower2 = badFolderArray.name.ToLower();
-            if (lower2.EndsWith("update") || lower2.EndsWith("updater"))
+            string lowerName = badFolderArray.name.ToLower();
+            if (lowerName.EndsWith("update") || lowerName.EndsWith("updater"))
             {
                 badFolderArray.description = "更新文件";
             }
 
-            if (lower2.EndsWith("cache"))
+            if (lowerName.EndsWith("cache"))
             {
                 badFolderArray.description = "缓存文件";
             }
 
-            if (lower2.Contains("log"))
+            if (lowerName.Contains("log"))
             {
                 badFolderArray.description = "日志文件";
             }
 
-            if (lower2.Contains("temp"))
+            if (lowerName.Contains("temp"))
             {
                 badFolderArray.description = "临时文件";
             }
 
-            if (lower2.StartsWith("crashreport"))
+            if (lowerName.StartsWith("crashreport"))
             {
                 badFolderArray.description = "崩溃记录";
             }
 
-            if (lower2.Equals("crashdump"))
+            if (lowerName.Equals("crashdump"))
             {
                 badFolderArray.description = "崩溃记录";
             }
 
-            if (lower2.StartsWith("squirreltemp"))
+            if (lowerName.StartsWith("squirreltemp"))
             {
                 badFolderArray.description = "临时文件";
             }
@@ -232,10 +232,10 @@ public partial class BadFolderPage
     private void itemRightClick(object sender, MouseButtonEventArgs e)
     {
         var listViewItem = (ListViewItem)(sender);
-        var page = (BadFolderArray)listViewItem.Content;
+        var folderArray = (BadFolderArray)listViewItem.Content;
 
         ProcessStartInfo startInfo = new ProcessStartInfo();
-        startInfo.FileName = page.path;
+        startInfo.FileName = folderArray.path;
         Process.Start(startInfo);
     }
 

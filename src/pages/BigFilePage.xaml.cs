@@ -123,9 +123,9 @@ namespace DirCleaner.pages
         {
             // Copied because removing rows changes SelectedItems while the loop runs.
             var items = new ArrayList(fileList.SelectedItems);
-            var fileNewDelete = new FileDelete();
+            var fileDelete = new FileDelete();
             foreach (CuteFile item in items)
-                if (fileNewDelete.deleteFile(item.Path))
+                if (fileDelete.deleteFile(item.Path))
                 {
                     fileList.Items.Remove(item);
                 }
@@ -159,9 +159,9 @@ namespace DirCleaner.pages
 
         private void sort_button_click(object sender, RoutedEventArgs e)
         {
-            var warnings = fileList.Items.OfType<CuteFile>().ToList().OrderByDescending(f => f.Size).ToList();
+            var sortList = fileList.Items.OfType<CuteFile>().OrderByDescending(f => f.Size).ToList();
             fileList.Items.Clear();
-            foreach (var warn in warnings) fileList.Items.Add(warn);
+            foreach (var file in sortList) fileList.Items.Add(file);
         }
     }
 }

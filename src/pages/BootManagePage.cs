@@ -85,12 +85,12 @@ public partial class BootManagePage
         string[] localPrograms = localMachineKey.GetValueNames();
 
 
-        foreach (string localMachine in localPrograms)
+        foreach (string bootName in localPrograms)
         {
             BootProgramArray bootProgramArray = new BootProgramArray();
-            bootProgramArray.Name = localMachine;
+            bootProgramArray.Name = bootName;
             bootProgramArray.RegistryType = 0;
-            bootProgramArray.Path = getProgramPath((string)localMachineKey.GetValue(localMachine));
+            bootProgramArray.Path = getProgramPath((string)localMachineKey.GetValue(bootName));
 
             // Entries with an empty value are skipped. This hides values that deleteRegistry has
             // set to "".

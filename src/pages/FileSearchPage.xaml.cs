@@ -64,12 +64,12 @@ public partial class FileSearchPage : Page, FileCallBack
     {
         // One context menu is shared by all rows. Each right-click replaces the Click handler, so
         // the menu acts on the last row right-clicked.
-        var treeListView = (MenuItem)fileList.ContextMenu.Items[0]; //打开文件位置
+        var menuItem = (MenuItem)fileList.ContextMenu.Items[0]; //打开文件位置
         var listViewItem = (ListViewItem)(sender);
         var fileItem = (CuteFile)listViewItem.Content;
         if (openLocationHandler != null)
         {
-            treeListView.Click -= openLocationHandler;
+            menuItem.Click -= openLocationHandler;
         }
 
         openLocationHandler = (s, r) =>
@@ -82,6 +82,6 @@ public partial class FileSearchPage : Page, FileCallBack
             };
             System.Diagnostics.Process.Start(startInfo);
         };
-        treeListView.Click += openLocationHandler;
+        menuItem.Click += openLocationHandler;
     }
 }

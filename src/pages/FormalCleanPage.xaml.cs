@@ -169,14 +169,14 @@ namespace DirCleaner.pages
             var items = new ArrayList(fileList.SelectedItems);
             foreach (var item in items)
             {
-                FormalCleanArray app = (FormalCleanArray)item;
+                FormalCleanArray formalCleanArray = (FormalCleanArray)item;
 
                 // A folder removed since the scan is skipped and its row stays in the list.
-                if (Directory.Exists(app.path))
+                if (Directory.Exists(formalCleanArray.path))
                 {
                     // On failure the row is kept and the programs holding the folder are shown
                     // instead.
-                    if (new FileDelete().deleteFile(app.path))
+                    if (new FileDelete().deleteFile(formalCleanArray.path))
                     {
                         fileList.Items.Remove(item);
                     }
@@ -186,7 +186,7 @@ namespace DirCleaner.pages
                         // Looking up the locking programs runs on its own thread so the UI thread
                         // is not blocked meanwhile.
                         Thread thread = new Thread(()=> {
-                            fileLockWindow.getPrograms(app.path);
+                            fileLockWindow.getPrograms(formalCleanArray.path);
                     });
                         thread.Start();
                     }

@@ -20,8 +20,8 @@ public partial class FileListSheetUserControl
 
     public void addItem(FileArray fileArray)
     {
-        var _fileItem = new FileItem(fileArray);
-        fileList.Items.Add(_fileItem);
+        var fileItem = new FileItem(fileArray);
+        fileList.Items.Add(fileItem);
     }
 
     public void clear()
@@ -43,14 +43,14 @@ public partial class FileListSheetUserControl
             {
                 return;
             }
-            var _fileItem = new FileArray();
-            _fileItem.name = fileInfo.Name;
-            _fileItem.path = fileInfo.FullName;
-            _fileItem.size = fileInfo.Length;
+            var fileArray = new FileArray();
+            fileArray.name = fileInfo.Name;
+            fileArray.path = fileInfo.FullName;
+            fileArray.size = fileInfo.Length;
             // Milliseconds since 1970-01-01, counted from the local write time; 1970-01-02 00:00
             // local gives 86,400,000.
-            _fileItem.lastModified= (long)(fileInfo.LastWriteTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
-            addItem(_fileItem);
+            fileArray.lastModified= (long)(fileInfo.LastWriteTime - new DateTime(1970, 1, 1)).TotalMilliseconds;
+            addItem(fileArray);
         }
        
     }

@@ -13,7 +13,7 @@ namespace DirCleaner.utils
 {
     public class ProgramUtil
     {
-        private static List<string> icon_hashs = new List<string>();
+        private static List<string> icon_names = new List<string>();
 
         public List<ProgramInfo> getApplications()
         {
@@ -77,12 +77,12 @@ namespace DirCleaner.utils
         private String GetIconForRoot(String productName)
         {
             String iconPath = null;
-            string UninstallKeyPath64 = "Installer\\Products";
-            using (var localMachine64Key = Registry.ClassesRoot.OpenSubKey(UninstallKeyPath64))
+            string ProductsKeyPath = "Installer\\Products";
+            using (var productsKey = Registry.ClassesRoot.OpenSubKey(ProductsKeyPath))
             {
-                foreach (var subKeyName in localMachine64Key.GetSubKeyNames())
+                foreach (var subKeyName in productsKey.GetSubKeyNames())
                 {
-                    using (var subKey = localMachine64Key.OpenSubKey(subKeyName))
+                    using (var subKey = productsKey.OpenSubKey(subKeyName))
                     {
                         if (subKey.GetValue("ProductName") != null && productName.Equals(subKey.GetValue("ProductName").ToString()))
                         {
@@ -104,7 +104,7 @@ namespace DirCleaner.utils
             foreach (var file in directoryInfo.EnumerateFiles())
             {
                 String fileName = file.Name.Substring(0,file.Name.LastIndexOf("."));
-                icon_hashs.Add(fileName.ToLower());
+                icon_names.Add(fileName.ToLower());
             }
         }
 
@@ -113,7 +113,7 @@ namespace DirCleaner.utils
             String[] subPaths = folderPath.Split('\\');
             for (int i = subPaths.Length - 1; i >= 0; i--)
             {
-                if (icon_hashs.Contains(subPaths[i].ToLower()))
+                if (icon_names.Contains(subPaths[i].ToLower()))
                 {
                     return System.Windows.Forms.Application.StartupPath + "\\program_icons\\" + subPaths[i] + ".png";
                 }

@@ -14,20 +14,20 @@ namespace DirCleaner.utils
         public void CountAnimation(long start,long end,TextBlock textBlock)
         {
             int times = 5000;
-            long _n = Math.Max(1, (long)Math.Ceiling((double)(end - start) / times * 100));
+            long step = Math.Max(1, (long)Math.Ceiling((double)(end - start) / times * 100));
             // The count runs on a pool thread and sets the text on the block's own thread, so it
             // shows from either thread; the last step stops at end.
             System.Threading.Tasks.Task.Run(() =>
             {
                 long i = start;
-                while (i < end + _n)
+                while (i < end + step)
                 {
                     textBlock.Dispatcher.Invoke(() =>
                     {
                         textBlock.Text = Math.Min(i, end).ToString();
                     });
                     System.Threading.Thread.Sleep(100);
-                    i += _n;
+                    i += step;
                 }
             });
         }
@@ -53,9 +53,9 @@ namespace DirCleaner.utils
         public void moveXAnimation(ContentControl view, long start, long end)
         {
             DoubleAnimation translateTransform = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
-            CircleEase easeOut = new CircleEase();
-            easeOut.EasingMode = EasingMode.EaseInOut;
-            translateTransform.EasingFunction = easeOut;
+            CircleEase easeInOut = new CircleEase();
+            easeInOut.EasingMode = EasingMode.EaseInOut;
+            translateTransform.EasingFunction = easeInOut;
             view.RenderTransform.BeginAnimation(TranslateTransform.XProperty, translateTransform);
         }
 
@@ -70,9 +70,9 @@ namespace DirCleaner.utils
         public void heightAniamtion(ContentControl view, long start, long end)
         {
             DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(2000));
-            CircleEase easeIn = new CircleEase();
-            easeIn.EasingMode = EasingMode.EaseOut;
-            animation.EasingFunction = easeIn;
+            CircleEase easeOut = new CircleEase();
+            easeOut.EasingMode = EasingMode.EaseOut;
+            animation.EasingFunction = easeOut;
             view.BeginAnimation(ContentControl.HeightProperty, animation);
         }
     }

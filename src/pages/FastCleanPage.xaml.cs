@@ -108,7 +108,7 @@ public partial class FastCleanPage : AbstractPage, FastCleanCallBack
     /// <summary>
     /// This page is registered as the callback before the search starts, so results reach onFinish.
     /// </summary>
-    private void searchChasoFile()
+    private void searchChaosFile()
     {
         var chaosFileCleanPage = ChaosFileCleanPage.getInstance();
         chaosFileCleanPage._fastCleanCallBack = this;
@@ -193,13 +193,13 @@ public partial class FastCleanPage : AbstractPage, FastCleanCallBack
         {
             progressBarUserControl.Visibility = Visibility.Visible;
             viewAnimationUtil.moveXAnimation(progressBarUserControl, 50, 0);
-            viewAnimationUtil.widthAniamtion(progressBarUserControl, 0, 30);
-            viewAnimationUtil.heightAniamtion(progressBarUserControl, 0, 30);
+            viewAnimationUtil.widthAnimation(progressBarUserControl, 0, 30);
+            viewAnimationUtil.heightAnimation(progressBarUserControl, 0, 30);
         }
         else
         {
-            viewAnimationUtil.widthAniamtion(progressBarUserControl, 30, 0);
-            viewAnimationUtil.heightAniamtion(progressBarUserControl, 30, 0);
+            viewAnimationUtil.widthAnimation(progressBarUserControl, 30, 0);
+            viewAnimationUtil.heightAnimation(progressBarUserControl, 30, 0);
             viewAnimationUtil.moveXAnimation(progressBarUserControl, 0, 50);
             progressBarUserControl.Visibility = Visibility.Collapsed;
         }

@@ -7,11 +7,11 @@ namespace DirCleaner.utils
 {
     public class UpdateExeFile
     {
-        public void excuteBatFile()
+        public void executeBatFile()
         {
             StreamWriter streamWriter = new StreamWriter("./update.bat");
-            String excuteCommand = "timeout /T 5 >nul\n chcp 65001 \n del \"dircleaner.exe\" \n del \"清浊.exe\" \n ren \"temp.exe\" \"清浊.exe\"";
-            streamWriter.Write(excuteCommand, Encoding.UTF8);
+            String executeCommand = "timeout /T 5 >nul\n chcp 65001 \n del \"dircleaner.exe\" \n del \"清浊.exe\" \n ren \"temp.exe\" \"清浊.exe\"";
+            streamWriter.Write(executeCommand, Encoding.UTF8);
             streamWriter.Flush();
             streamWriter.Close();
             // The script is not waited for: it deletes this program's exe, which stays locked

@@ -59,7 +59,7 @@ namespace DirCleaner.utils
             view.RenderTransform.BeginAnimation(TranslateTransform.XProperty, translateTransform);
         }
 
-        public void widthAniamtion(ContentControl view, long start, long end)
+        public void widthAnimation(ContentControl view, long start, long end)
         {
             DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
             CircleEase easeIn = new CircleEase();
@@ -67,7 +67,7 @@ namespace DirCleaner.utils
             animation.EasingFunction = easeIn;
             view.BeginAnimation(ContentControl.WidthProperty, animation);
         }
-        public void heightAniamtion(ContentControl view, long start, long end)
+        public void heightAnimation(ContentControl view, long start, long end)
         {
             DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(2000));
             CircleEase easeOut = new CircleEase();

@@ -85,7 +85,6 @@ namespace DirCleaner
             if (s.Key == Key.Return)
             {
                 var fileSearchPage = new FileSearchPage(search_box.Text);
-                fileSearchPage.fileName = search_box.Text;
                 FrameWork.Navigate(fileSearchPage);
                 funTitle.Text = "文件搜索";
             }

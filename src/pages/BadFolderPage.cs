@@ -121,7 +121,7 @@ public partial class BadFolderPage
         string lower = fileTreeNode.nodeName.ToLower();
         // The test runs on the lowercased folder name. A matching node is reported as one entry and
         // its children are not visited.
-        if (lower.EndsWith("update") || lower.EndsWith("cache") || lower.EndsWith("cache") ||
+        if (lower.EndsWith("update") || lower.EndsWith("cache") ||
             lower.EndsWith("updater") || lower.Equals("log") || lower.Equals("logs") ||
             lower.Contains("temp") || lower.StartsWith("crashreport") || lower.StartsWith("squirreltemp") ||
             lower.Equals("crashdump"))
@@ -137,7 +137,6 @@ public partial class BadFolderPage
             var badFolderArray = new BadFolderArray();
             badFolderArray.name = directoryInfo.Name;
             badFolderArray.path = path;
-            badFolderArray.icon = "/icons/ic_folder.png";
             badFolderArray.size = fileProvider.getDirSpaceMTF(path);
             badFolderArray.icon = ProgramUtil.getFolderProgramIcon(path);
 
@@ -315,7 +314,7 @@ public partial class BadFolderPage
     private void sort_button_click(object sender, RoutedEventArgs e)
     {
         // Largest first. The sorted copy is taken before Clear, because Items is the source.
-        var sortList = fileList.Items.OfType<BadFolderArray>().ToList().OrderByDescending(f => f.size).ToList();
+        var sortList = fileList.Items.OfType<BadFolderArray>().OrderByDescending(f => f.size).ToList();
         fileList.Items.Clear();
         foreach (var file in sortList)
         {

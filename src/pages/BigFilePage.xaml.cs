@@ -78,7 +78,7 @@ namespace DirCleaner.pages
                     cuteFile.Path = item;
                     // Stored as text holding milliseconds since 1970-01-01. For example, a write
                     // time of 1970-01-02 00:00 gives "86400000".
-                    cuteFile.Date = file.LastWriteTime.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString()??"";
+                    cuteFile.Date = file.LastWriteTime.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds.ToString();
                     cuteFile.Size = file.Length;
                     all_size += file.Length;
                     all_count ++;

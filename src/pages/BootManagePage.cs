@@ -38,7 +38,7 @@ public partial class BootManagePage
         {
             // Added without the Dispatcher. The only sender shown is GetAllStartupPrograms, which
             // the constructor calls.
-            programList.Items.Add((BootProgramArray)message.data);
+            programList.Items.Add(message.data);
         }
     }
 

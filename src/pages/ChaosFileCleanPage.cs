@@ -92,8 +92,7 @@ public partial class ChaosFileCleanPage
                     // Milliseconds since 1970-01-01, taken from local write time, not UTC. A write
                     // at 1970-01-02 00:00 local gives "86400000".
                     cuteFile.Date = fileInfo.LastWriteTime.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds
-                                        .ToString() ??
-                                    "";
+                                        .ToString();
                     cuteFile.Size = fileInfo.Length;
 
                     all_size += fileInfo.Length;

@@ -70,8 +70,8 @@ public partial class FastCleanPage : AbstractPage, FastCleanCallBack
 
     private void initData()
     {
-        FormalClean formalClean = FormalClean.getInstance();
-        ChaosFileClean chaosFileClean = ChaosFileClean.getInstance();
+        FormalClean.getInstance();
+        ChaosFileClean.getInstance();
         // A watcher is created on every fixed drive each time this page is constructed.
         watch();
         viewAnimationUtil = new ViewAnimationUtil();

@@ -53,7 +53,7 @@ public partial class FileSizeAnalysisListView : AbstractPage
         {
             // lastModified is milliseconds since 1970-01-01, as computed in sortDirs, and is
             // passed to getDate as text.
-            get => DateConvert.getDate(fileArray.lastModified.ToString() ?? "");
+            get => DateConvert.getDate(fileArray.lastModified.ToString());
 
             set { }
         }
@@ -125,8 +125,8 @@ public partial class FileSizeAnalysisListView : AbstractPage
     {
         Console.WriteLine("begin");
         var dirInfo = new DirectoryInfo(dirPath);
-        System.Collections.Generic.IEnumerable<System.IO.FileInfo> files = null;
-        System.Collections.Generic.IEnumerable<System.IO.DirectoryInfo> dirs = null;
+        IEnumerable<FileInfo> files = null;
+        IEnumerable<DirectoryInfo> dirs = null;
         try
         {
             files = dirInfo.EnumerateFiles();
@@ -165,8 +165,7 @@ public partial class FileSizeAnalysisListView : AbstractPage
                 lastModified = (long)dir.LastWriteTime.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds,
                 size = dirMTF
             };
-            FileItem fileItem = new FileItem(fileArray);
-            fileItems.Add(fileItem);
+            fileItems.Add(new FileItem(fileArray));
         }
 
         // Largest first.

@@ -41,14 +41,14 @@ public partial class FileSizeAnalysisPage : AbstractPage, FileSizeAnalysisListVi
 
         if (message.what == 1) //查找完成，开始分析
         {
-            Dispatcher.Invoke((Action)(delegate
+            Dispatcher.Invoke(delegate
             {
                 progressbar.Visibility = Visibility.Visible;
                 // Each analysed path gets a fresh list page, whose sort runs on its own thread.
                 fileSizeAnalysisListView = new FileSizeAnalysisListView();
                 new Thread(() => fileSizeAnalysisListView.sortDirs((string)message.data)).Start();
                 fileSizeAnalysisListView.pageNavigate = this;
-            }));
+            });
             return;
         }
 

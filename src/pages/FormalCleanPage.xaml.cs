@@ -79,8 +79,7 @@ namespace DirCleaner.pages
         public void searchFile()
         {
             TaskLoad taskLoad = new TaskLoad();
-            List<TaskArray> taskArrays = new List<TaskArray>();
-            taskArrays = taskLoad.LoadTask();
+            List<TaskArray> taskArrays = taskLoad.LoadTask();
 
             formalCleanArrays = new List<FormalCleanArray>();
             fileLists.Clear();

@@ -78,7 +78,7 @@ public partial class FileListSheetUserControl
         }
         public string date
         {
-            get { return DateConvert.getDate(this.fileArray.lastModified.ToString() ?? ""); }
+            get { return DateConvert.getDate(this.fileArray.lastModified.ToString()); }
             set { }
         }
         public string sizeText

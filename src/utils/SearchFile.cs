@@ -2,7 +2,6 @@ using DirCleaner.arrays;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static System.Net.Mime.MediaTypeNames;
 
 namespace DirCleaner.utils
 {

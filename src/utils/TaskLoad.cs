@@ -83,7 +83,7 @@ namespace DirCleaner.utils
 
         public void LocateDir()
         {
-            List<TaskArray> taskArrays = new TaskLoad().LoadTask();
+            List<TaskArray> taskArrays = LoadTask();
             FileScanner fileScanner = new FileScanner();
             fileScanner.initFileSystem();
             Console.WriteLine(FileScanner.fileString.Count);
@@ -102,7 +102,7 @@ namespace DirCleaner.utils
             cuteThreadPool.waitFinish();
             Console.WriteLine("finish match");
             keys = null;
-            new TaskLoad().saveTasks(taskArrays);
+            saveTasks(taskArrays);
         }
 
         public void LocateIcon(List<TaskArray> taskArrays , List<ProgramInfo> programInfos)

@@ -153,9 +153,9 @@ namespace DirCleaner
         {
             // 菜单选项的标识
             var button = (System.Windows.Controls.Button)sender;
-            var btn = button.Tag.ToString();
+            var tag = button.Tag.ToString();
 
-            if (btn.Equals("formalClean"))
+            if (tag.Equals("formalClean"))
             {
                 if (formalCleanPage == null)
                 {
@@ -164,7 +164,7 @@ namespace DirCleaner
                 FrameWork.Navigate(formalCleanPage);
                 funTitle.Text = "常规清理";
             }
-            else if (btn.Equals("fastClean"))
+            else if (tag.Equals("fastClean"))
             {
                 if (fastCleanPage == null)
                 {
@@ -173,7 +173,7 @@ namespace DirCleaner
                 FrameWork.Navigate(fastCleanPage);
                 funTitle.Text = "快速开始";
             }
-            else if (btn.Equals("taskManage"))
+            else if (tag.Equals("taskManage"))
             {
                 if (taskManagePage == null)
                 {
@@ -182,7 +182,7 @@ namespace DirCleaner
                 FrameWork.Navigate(taskManagePage);
                 funTitle.Text = "规则管理";
             }
-            else if (btn.Equals("filesizeAnalysis"))
+            else if (tag.Equals("filesizeAnalysis"))
             {
                 if (fileSizeAnalysisPage == null)
                 {
@@ -191,7 +191,7 @@ namespace DirCleaner
                 FrameWork.Navigate(fileSizeAnalysisPage);
                 funTitle.Text = "文件大小分析";
             }
-            else if (btn.Equals("chaosClean"))
+            else if (tag.Equals("chaosClean"))
             {
                 if (chaosFileCleanPage == null)
                 {
@@ -200,7 +200,7 @@ namespace DirCleaner
                 FrameWork.Navigate(chaosFileCleanPage);
                 funTitle.Text = "闲杂文件清理";
             }
-            else if (btn.Equals("unlockFile"))
+            else if (tag.Equals("unlockFile"))
             {
                 if (unlockFilePage == null)
                 {
@@ -209,7 +209,7 @@ namespace DirCleaner
                 FrameWork.Navigate(unlockFilePage);
                 funTitle.Text = "文件占用";
             }
-            else if (btn.Equals("badFolder"))
+            else if (tag.Equals("badFolder"))
             {
                 if (badFolderPage == null)
                 {
@@ -217,7 +217,7 @@ namespace DirCleaner
                 }
                 FrameWork.Navigate(badFolderPage);
                 funTitle.Text = "常规文件夹清理";
-            }else if (btn.Equals("setting"))
+            }else if (tag.Equals("setting"))
             {
                 if (settingPage == null)
                 {
@@ -225,7 +225,7 @@ namespace DirCleaner
                 }
                 FrameWork.Navigate(settingPage);
                 funTitle.Text = "设置";
-            }else if (btn.Equals("bootManage"))
+            }else if (tag.Equals("bootManage"))
             {
                 if (bootManagePage == null)
                 {
@@ -233,7 +233,7 @@ namespace DirCleaner
                 }
                 FrameWork.Navigate(bootManagePage);
                 funTitle.Text = "启动项管理";
-            }else if (btn.Equals("rightMenu"))
+            }else if (tag.Equals("rightMenu"))
             {
                 if (rightMenuPage == null)
                 {

@@ -189,9 +189,9 @@ namespace DirCleaner.utils
                         
 
                         folder = folder.ToLower();
-                        String[] subPath = folder.Split('\\');
+                        String[] subPaths = folder.Split('\\');
                         String sub_path = "";
-                        foreach (var path in subPath)
+                        foreach (var path in subPaths)
                         {
                             sub_path += path;
                             sub_path += "\\";

@@ -33,11 +33,11 @@ namespace DirCleaner.utils
 
         public void moveAnimation(ContentControl view,long start,long end = 0)
         {
-            DoubleAnimation translateTransform = new DoubleAnimation(start,end , TimeSpan.FromMilliseconds(1000));
+            DoubleAnimation animation = new DoubleAnimation(start,end , TimeSpan.FromMilliseconds(1000));
             CircleEase easeOut = new CircleEase();
             easeOut.EasingMode = EasingMode.EaseOut;
-            translateTransform.EasingFunction = easeOut;
-            view.RenderTransform.BeginAnimation(TranslateTransform.YProperty,translateTransform);
+            animation.EasingFunction = easeOut;
+            view.RenderTransform.BeginAnimation(TranslateTransform.YProperty,animation);
         }
 
         public void alpha(ContentControl view, float start, float end)
@@ -51,11 +51,11 @@ namespace DirCleaner.utils
 
         public void moveXAnimation(ContentControl view, long start, long end)
         {
-            DoubleAnimation translateTransform = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
+            DoubleAnimation animation = new DoubleAnimation(start, end, TimeSpan.FromMilliseconds(1000));
             CircleEase easeInOut = new CircleEase();
             easeInOut.EasingMode = EasingMode.EaseInOut;
-            translateTransform.EasingFunction = easeInOut;
-            view.RenderTransform.BeginAnimation(TranslateTransform.XProperty, translateTransform);
+            animation.EasingFunction = easeInOut;
+            view.RenderTransform.BeginAnimation(TranslateTransform.XProperty, animation);
         }
 
         public void widthAnimation(ContentControl view, long start, long end)

@@ -12,7 +12,6 @@ using DirCleaner.handler;
 using DirCleaner.ui;
 using DirCleaner.utils;
 using DirCleaner.windows;
-using Prompt = System.Windows.Forms.MessageBox;
 
 namespace DirCleaner.pages
 {

@@ -11,7 +11,6 @@ using DirCleaner.utils;
 using ComboBox = System.Windows.Controls.ComboBox;
 using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using MenuItem = System.Windows.Controls.MenuItem;
-using SearchBox = Wpf.Ui.Controls.TextBox;
 namespace DirCleaner.pages;
 
 /// <summary>

@@ -12,7 +12,6 @@ using ComboBox = System.Windows.Controls.ComboBox;
 using ComboBoxItem = System.Windows.Controls.ComboBoxItem;
 using FileSystem = Microsoft.VisualBasic.FileIO.FileSystem;
 using MenuItem = System.Windows.Controls.MenuItem;
-using SearchBox = Wpf.Ui.Controls.TextBox;
 
 namespace DirCleaner.pages;
 
